@@ -13,7 +13,7 @@ namespace PeakSuite.Core;
 /// Its StaminaBar component only serves as a map of the copied parts, which <see cref="Show"/> sizes and
 /// toggles itself.
 /// </summary>
-internal sealed class StaminaBarReplica
+internal sealed partial class StaminaBarReplica
 {
     /// <summary>
     /// Shared by every copy, so the structure is logged only once per run, whichever copy is made

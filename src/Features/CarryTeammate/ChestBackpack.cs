@@ -30,7 +30,7 @@ internal static class ChestBackpack
                     && !character.IsLocal
                     && character.data.carriedPlayer != null
                     && character.data.currentItem == null
-                    && character.player.backpackSlot.backpackType != BackpackData.BackpackType.None;
+                    && character.player.backpackSlot.backpackType != BackpackSlot.BackpackType.None;
         Transform copy;
         Copies.TryGetValue(handler, out copy);
         // Null when the copy should not show or the handler has no active visual. The copy is then

@@ -111,13 +111,13 @@ namespace PeakSuite.Features.InfoPanel
                 || fog.currentID >= fog.origins.Length || fog.origins[fog.currentID] == null
                 || fog.origins[fog.currentID].disableFog) return null;
 
-            if (fog.hasArrived) return new FogState(FogPhase.Settled, 0f, false);
+            if (fog.hasArrived) return new FogState(FogPhase.Filling, 0f, false);
 
             if (!fog.isMoving)
             {
-                // Below these conditions the wait is reported as Idle.
+                // Below these conditions the wait is reported as WaitingForTeam.
                 bool counting = Ascents.currentAscent >= 0 && fog.currentID > 0;
-                return new FogState(counting ? FogPhase.Waiting : FogPhase.Idle,
+                return new FogState(counting ? FogPhase.Waiting : FogPhase.WaitingForTeam,
                     Mathf.Max(0f, fog.maxWaitTime - fog.currentWaitTime), fog.PlayersAreResting);
             }
 
@@ -162,7 +162,7 @@ namespace PeakSuite.Features.InfoPanel
                 // The full rise over its travel time: 200 over 400 s is 0.5 per second.
                 float speed = rising.travelTime > 0f ? (rising.topTransform.position.y - rising.startHeight) / rising.travelTime : 0f;
                 float above = character.HipPos().y - surface;
-                var phase = above <= 0f ? RisingPhase.Engulfed : RisingPhase.Rising;
+                var phase = above <= 0f ? RisingPhase.AboveYou : RisingPhase.Rising;
                 // Hips 30 above the surface at 0.5 per second give 60 s.
                 float seconds = above > 0f && speed > 0f ? above / speed : 0f;
                 return new RisingState(kind, phase, seconds, HudFormat.WorldToMeters(surface));

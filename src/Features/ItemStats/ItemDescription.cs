@@ -479,7 +479,7 @@ internal static class ItemDescription
             case Action_Numb numb:
                 return Pick($"麻木 {Seconds(numb.numbAmount)} 秒：看不到自己的體力條", $"Numb for {Seconds(numb.numbAmount)} s: your stamina bar is hidden");
             case Action_ApplyInfiniteStamina infiniteStamina:
-                return AfflictionText.InfiniteStamina(infiniteStamina.buffTime, 0f);
+                return AfflictionText.InfiniteStamina(infiniteStamina.buffTime, 0f, null);
             case Action_InflictPoison inflictPoison:
                 return AfflictionText.DelayedPoison(inflictPoison.delay, inflictPoison.poisonPerSecond, inflictPoison.inflictionTime);
             default:

@@ -14,7 +14,7 @@ namespace PeakSuite.Features.ItemStats;
 /// description, one row per stat line, and an optional cook preview. Everything is built once in
 /// the constructor; Show only updates text, icons and visibility.
 /// </summary>
-internal sealed class ItemStatsCard
+internal sealed partial class ItemStatsCard
 {
     private const float MinWidth = 300f;
     private const float NameFontSize = 24f;

@@ -5,84 +5,9 @@ using UnityEngine;
 
 namespace PeakSuite.Features.ItemStats;
 
-/// <summary>
-/// What an item carries: its status effects, uses, fuel and weight. Harmful amounts of the statuses the
-/// run's damage setting scales are shown multiplied by it.
-/// </summary>
-internal static class ItemStatsReader
+internal static partial class ItemStatsReader
 {
     private const string PetrifyFieldPrefix = "petrify";
-    /// <summary>
-    /// Each unit of carry weight is 0.025 of the bar, so a carry weight of 4 shows as 10 points.
-    /// </summary>
-    private const float WeightStatusPerUnit = 0.025f;
-
-    public static string Name(Item item)
-    {
-        return item.data == null ? item.GetName() : item.GetItemName(item.data);
-    }
-
-    public static Texture Icon(Item item)
-    {
-        return item.UIData?.GetIcon();
-    }
-
-    /// <summary>How much the item has been cooked, or 0 where it has no such data.</summary>
-    public static int CookedAmount(Item item)
-    {
-        return item.data != null && item.data.TryGetDataEntry(DataEntryKey.CookedAmount, out IntItemData cooking)
-            ? cooking.Value
-            : 0;
-    }
-
-    /// <summary>Uses remaining out of the total, or null where the item has no charges.</summary>
-    public static (int Remaining, int Total)? Uses(Item item)
-    {
-        // Items without charges have a total of 0; a negative stored count is also treated as
-        // having no uses.
-        return item.totalUses > 0
-               && item.data != null
-               && item.data.TryGetDataEntry(DataEntryKey.ItemUses, out OptionableIntItemData uses)
-               && uses.HasData
-               && uses.Value >= 0
-            ? (uses.Value, item.totalUses)
-            : null;
-    }
-
-    /// <summary>Remaining fuel as a fraction, or null where the item shows none.</summary>
-    public static float? Fuel(Item item)
-    {
-        return item.UIData != null
-               && !item.UIData.hideFuel
-               && item.data != null
-               && item.data.TryGetDataEntry(DataEntryKey.Fuel, out FloatItemData fuel)
-            ? Mathf.Clamp01(fuel.Value)
-            : (float?)null;
-    }
-
-    /// <summary>
-    /// The weight status you take for carrying it, in points: the item's own carry weight and, for a
-    /// backpack, that of everything stowed in it.
-    /// </summary>
-    public static float WeightPoints(Item item)
-    {
-        int total = item.CarryWeight;
-        if (item is Backpack
-            && item.data != null
-            && item.data.TryGetDataEntry(DataEntryKey.BackpackData, out BackpackData backpack))
-        {
-            foreach (ItemSlot slot in backpack.itemSlots)
-            {
-                // Empty or prefab-less slots add nothing to a backpack's weight.
-                if (slot != null && !slot.IsEmpty() && slot.prefab != null)
-                {
-                    total += slot.prefab.CarryWeight;
-                }
-            }
-        }
-
-        return total * WeightStatusPerUnit * 100f;
-    }
 
     public static List<StatLine> Effects(Item item, Character self)
     {

@@ -6,7 +6,7 @@ namespace PeakSuite.Features.ItemStats;
 /// Pulls an item's numbers out of the game's own item data. Nothing is hard-coded, so new
 /// items show their real values too.
 /// </summary>
-internal static class ItemStatsReader
+internal static partial class ItemStatsReader
 {
     // 1 unit of weight = 0.025 progress toward a whole affliction hit.
     // Weight is always shown applied (×100 into "status points"), including a backpack's contents.

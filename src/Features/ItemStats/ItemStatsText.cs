@@ -51,7 +51,7 @@ internal static class ItemStatsText
             CharacterAfflictions.STATUSTYPE.Weight => "負重",
             CharacterAfflictions.STATUSTYPE.Hot => "炎熱",
             CharacterAfflictions.STATUSTYPE.Thorns => "荊棘",
-            CharacterAfflictions.STATUSTYPE.Barnacle => "孢子",
+            CharacterAfflictions.STATUSTYPE.Spores => "孢子",
             CharacterAfflictions.STATUSTYPE.Web => "蛛網",
             CharacterAfflictions.STATUSTYPE.Arrow => "中箭",
             CharacterAfflictions.STATUSTYPE.Petrify => "石化",

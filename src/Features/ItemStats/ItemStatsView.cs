@@ -9,7 +9,7 @@ namespace PeakSuite.Features.ItemStats;
 /// Drives the item-info card: works out which item to describe and reads its effects once per item,
 /// so hovering an item stays cheap.
 /// </summary>
-internal sealed class ItemStatsView : MonoBehaviour
+internal sealed partial class ItemStatsView : MonoBehaviour
 {
     /// <summary>How often the view re-reads the hovered item, so the card is not rebuilt
     /// every frame.</summary>
@@ -133,7 +133,7 @@ internal sealed class ItemStatsView : MonoBehaviour
         return ItemStatsFeature.ShowCookPreview.Value switch
         {
             ItemStatsFeature.CookPreviewMode.Always => true,
-            ItemStatsFeature.CookPreviewMode.NearCampfire => self != null && IsNearCookingFire(self),
+            ItemStatsFeature.CookPreviewMode.NearFire => self != null && IsNearCookingFire(self),
             _ => false,
         };
     }

@@ -2,102 +2,12 @@ using System.Collections.Generic;
 using PeakSuite.Core;
 using TMPro;
 using UnityEngine;
-using UnityEngine.InputSystem;
 
 namespace PeakSuite.Features.PlayerLocator
 {
-    /// <summary>
-    /// One screen-space label per teammate, over their head. The camera's world
-    /// to screen mapping does the 3D part; a label that cannot be placed on the
-    /// HUD is hidden.
-    /// </summary>
-    internal sealed class PlayerLocatorView : MonoBehaviour
+    internal sealed partial class PlayerLocatorView : MonoBehaviour
     {
-        private const float FontSize = 26f;
-
-        // About head height, in units above the capsule's centre.
-        private const float HeadOffsetUnits = 1.1f;
-
-        private readonly List<Character> staleCharacters = new List<Character>();
         private readonly Dictionary<Character, TextMeshProUGUI> labels = new Dictionary<Character, TextMeshProUGUI>();
-        private PlayerLocatorFeature feature;
-        private RectTransform root;
-        /// <summary>
-        /// Unscaled time. Starts at 0, so labels are hidden until the first tap.
-        /// </summary>
-        private float visibleUntil;
-
-        public void Initialize(RectTransform hudRoot, PlayerLocatorFeature owner)
-        {
-            root = hudRoot;
-            feature = owner;
-        }
-
-        private void Update()
-        {
-            // Labels are deactivated, not destroyed, and come back on the next reveal.
-            if (!feature.Enabled.Value || !IsActive())
-            {
-                HideAll();
-                return;
-            }
-
-            Camera camera = Camera.main;
-            Character self = Character.localCharacter;
-            if (camera == null || self == null)
-            {
-                HideAll();
-                return;
-            }
-
-            // Stale labels go before placing, so no label is left for a character that no longer
-            // exists.
-            RemoveStaleLabels();
-
-            foreach (Character character in Character.AllCharacters)
-            {
-                // Yourself and bots get no label. Dead and downed teammates still do.
-                if (character == null || character.IsLocal || character.isBot)
-                {
-                    continue;
-                }
-                Place(GetOrCreateLabel(character), character, self, camera);
-            }
-        }
-
-        /// <summary>
-        /// Tap reveal: each press (re)starts a timer. Hold mode shows the labels
-        /// while the key is down. The key is ignored while the player is typing.
-        /// </summary>
-        private bool IsActive()
-        {
-            Keyboard keyboard = Keyboard.current;
-            if (keyboard == null || IsTyping())
-            {
-                // While typing, a running tap timer still counts down, but presses and holds are
-                // ignored. In hold mode visibleUntil is never set, so labels stay hidden.
-                return Time.unscaledTime < visibleUntil;
-            }
-
-            Key key = PlayerLocatorFeature.ShowKey.Value;
-            if (PlayerLocatorFeature.HoldMode.Value)
-            {
-                // Hold mode ignores the timer.
-                return keyboard[key].isPressed;
-            }
-
-            if (keyboard[key].wasPressedThisFrame)
-            {
-                // A new tap restarts the full Duration, not adding to what is left.
-                visibleUntil = Time.unscaledTime + PlayerLocatorFeature.Duration.Value;
-            }
-            return Time.unscaledTime < visibleUntil;
-        }
-
-        private static bool IsTyping()
-        {
-            return GUIManager.instance != null && GUIManager.instance.windowBlockingInput;
-        }
 
         private void Place(TextMeshProUGUI label, Character character, Character self, Camera camera)
         {
@@ -163,18 +73,6 @@ namespace PeakSuite.Features.PlayerLocator
             foreach (Character character in staleCharacters)
             {
                 labels.Remove(character);
-            }
-        }
-
-        private void HideAll()
-        {
-            foreach (TextMeshProUGUI label in labels.Values)
-            {
-                // activeSelf check skips a SetActive call every frame for labels already hidden.
-                if (label != null && label.gameObject.activeSelf)
-                {
-                    label.gameObject.SetActive(false);
-                }
             }
         }
     }

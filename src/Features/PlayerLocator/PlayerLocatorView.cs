@@ -12,7 +12,7 @@ namespace PeakSuite.Features.PlayerLocator
     /// Draws one HUD label per character, visible while the key is held or, in press mode, for
     /// Duration seconds after each press.
     /// </summary>
-    internal sealed class PlayerLocatorView : MonoBehaviour
+    internal sealed partial class PlayerLocatorView : MonoBehaviour
     {
         private const float FontSize = 26f;
 

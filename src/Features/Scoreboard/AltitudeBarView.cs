@@ -3,6 +3,7 @@ using PeakSuite.Core;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Zorro.Core;
 
 namespace PeakSuite.Features.Scoreboard
 {

@@ -10,7 +10,7 @@ namespace PeakSuite.Features.StaminaNumbers;
 /// resizes and fades (staminaBar, and each affliction segment's rtf), so they follow layout and
 /// the bar's own fade animation for free.
 /// </summary>
-internal sealed class StaminaNumbersView : MonoBehaviour
+internal sealed partial class StaminaNumbersView : MonoBehaviour
 {
     /// <summary>
     /// Shorter countdowns are left off. SecondsLeft's zero for statuses that don't decay, or for

@@ -9,7 +9,7 @@ namespace PeakSuite.Features.TeammateStatus;
 /// Draws one StaminaBarReplica above each nearby teammate's head, repositioned every frame so it
 /// tracks them as they move. Replicas are created on demand and kept around.
 /// </summary>
-internal sealed class TeammateStatusView : MonoBehaviour
+internal sealed partial class TeammateStatusView : MonoBehaviour
 {
     /// <summary>
     /// Multiplied by BarScale. The default 1 gives 0.42, and the maximum 2.5 gives 1.05.

@@ -1,0 +1,37 @@
+// Does the host's part for PeakSuite: loads the plug-in as BepInEx does, sets up the game's HUD and the
+// local scout on the stand-ins in stubs/, runs the game loop pressing the keys named on the command line
+// (one key per frame), and prints the texts shown.
+using System;
+using BepInEx.Bootstrap;
+using TMPro;
+using UnityEngine;
+using UnityEngine.InputSystem;
+
+Chainloader.LoadPlugin<PeakSuite.Plugin>("BepInEx/config");
+
+new GameObject("GUIManager").AddComponent<GUIManager>();
+Character scout = new GameObject("Scout").AddComponent<Character>();
+Character.localCharacter = scout;
+Character.observedCharacter = scout;
+EngineLoop.Frame();
+
+foreach (string name in args)
+{
+    Key key = Enum.Parse<Key>(name, ignoreCase: true);
+    Keyboard.current.SetKey(key, true);
+    EngineLoop.Frame();
+    Keyboard.current.SetKey(key, false);
+    EngineLoop.Frame();
+}
+
+// A pending HUD rebuild lands a quarter second after the last change.
+for (int i = 0; i < 30; i++) EngineLoop.Frame();
+
+// Each active label under the PeakSuite HUD root or the settings window, with its object's name.
+foreach (TextMeshProUGUI label in UnityEngine.Object.FindObjectsByType<TextMeshProUGUI>(FindObjectsSortMode.None))
+{
+    Transform owner = label.transform;
+    while (owner != null && owner.name != "PeakSuiteHud" && owner.name != "PeakSuite_Settings") owner = owner.parent;
+    if (owner != null && label.gameObject.activeInHierarchy && !string.IsNullOrEmpty(label.text))
+        Console.WriteLine($"[{owner.name}] {label.name}: {label.text}");
+}

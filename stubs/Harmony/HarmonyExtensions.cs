@@ -1,0 +1,10 @@
+// Stands in for HarmonyX's Harmony.PatchAll(Type), which BepInEx's Harmony has and Lib.Harmony lacks.
+using System;
+
+namespace HarmonyLib
+{
+    public static class HarmonyExtensions
+    {
+        public static void PatchAll(this Harmony harmony, Type type) => harmony.CreateClassProcessor(type).Patch();
+    }
+}

@@ -1,0 +1,63 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BepInEx.Bootstrap;
+using BepInEx.Logging;
+using PeakSuite;
+using UnityEngine;
+using UnityEngine.InputSystem;
+using Xunit;
+
+namespace PeakSuite.Tests;
+
+/// <summary>
+/// The plug-in loaded once per test run, as BepInEx loads it, with the game's HUD and a local scout:
+/// Harmony patches are process-wide, so every test shares this one load.
+/// </summary>
+public sealed class Game
+{
+    public static readonly string ConfigDirectory = Path.Combine(Path.GetTempPath(), "PeakSuite.Tests", Guid.NewGuid().ToString("N"));
+
+    public static readonly List<string> Log = new();
+
+    public Game()
+    {
+        ManualLogSource.LineWritten += line => { lock (Log) Log.Add(line); };
+        Plugin = Chainloader.LoadPlugin<Plugin>(ConfigDirectory);
+        Gui = new GameObject("GUIManager").AddComponent<GUIManager>();
+        Scout = NewScout("Scout");
+        Character.localCharacter = Scout;
+        Character.observedCharacter = Scout;
+        Frame();
+    }
+
+    public Plugin Plugin { get; }
+    public GUIManager Gui { get; }
+    public Character Scout { get; }
+
+    public string ConfigPath => Path.Combine(ConfigDirectory, Plugin.Id + ".cfg");
+
+    public static Character NewScout(string name) => new GameObject(name).AddComponent<Character>();
+
+    public static void Frame(float seconds = 1f / 60f) => EngineLoop.Frame(seconds);
+
+    /// <summary>Runs frames for the given seconds of game time.</summary>
+    public static void Run(float seconds)
+    {
+        for (float t = 0f; t < seconds; t += 1f / 60f) Frame();
+    }
+
+    /// <summary>Presses a key for one frame, then releases it on the next.</summary>
+    public static void Tap(Key key)
+    {
+        Keyboard.current.SetKey(key, true);
+        Frame();
+        Keyboard.current.SetKey(key, false);
+        Frame();
+    }
+}
+
+[CollectionDefinition("Game")]
+public sealed class GameCollection : ICollectionFixture<Game>
+{
+}
