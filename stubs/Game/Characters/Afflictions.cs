@@ -58,10 +58,6 @@ namespace Peak.Afflictions
         /// <summary>What follows when it ends (drowsiness).</summary>
         public Affliction drowsyAffliction;
 
-        public Affliction_InfiniteStamina()
-        {
-        }
-
         public Affliction_InfiniteStamina(float totalTime)
         {
             this.totalTime = totalTime;
@@ -71,10 +67,6 @@ namespace Peak.Afflictions
     public class Affliction_LowGravity : Affliction
     {
         public int lowGravAmount;
-
-        public Affliction_LowGravity()
-        {
-        }
 
         public Affliction_LowGravity(int lowGravAmount, float totalTime)
         {

@@ -14,7 +14,6 @@ public class CharacterInput : MonoBehaviour
     public Vector2 movementInput;
 
     public bool jumpWasPressed;
-    public bool jumpIsPressed;
     public bool sprintWasPressed;
     public bool sprintIsPressed;
     public bool sprintToggleWasPressed;
@@ -46,7 +45,6 @@ public class CharacterInput : MonoBehaviour
         Keyboard keyboard = Keyboard.current;
         movementInput = new Vector2(Axis(keyboard, Key.A, Key.D), Axis(keyboard, Key.S, Key.W));
         jumpWasPressed = keyboard[Key.Space].wasPressedThisFrame;
-        jumpIsPressed = keyboard[Key.Space].isPressed;
         sprintWasPressed = keyboard[Key.LeftShift].wasPressedThisFrame;
         sprintIsPressed = keyboard[Key.LeftShift].isPressed;
         interactWasPressed = keyboard[Key.E].wasPressedThisFrame;
