@@ -9,8 +9,9 @@ using UnityEngine.InputSystem;
 
 Chainloader.LoadPlugin<PeakSuite.Plugin>("BepInEx/config");
 
-new GameObject("GUIManager").AddComponent<GUIManager>();
+// The scout samples its input before the HUD reads it, as in the game.
 Character scout = new GameObject("Scout").AddComponent<Character>();
+new GameObject("GUIManager").AddComponent<GUIManager>();
 Character.localCharacter = scout;
 Character.observedCharacter = scout;
 EngineLoop.Frame();

@@ -181,7 +181,8 @@ namespace UnityEngine
             if (m_Destroyed) return;
             if (activeInHierarchy) Lifecycle.HierarchyActiveChanged(this, false);
             DestroyTree(this);
-            if (m_Transform != null && m_Transform.m_Parent != null)
+            // By reference: the transform is already marked destroyed, so Unity's == would read it as null.
+            if (!ReferenceEquals(m_Transform, null) && !ReferenceEquals(m_Transform.m_Parent, null))
             {
                 m_Transform.m_Parent.m_Children.Remove(m_Transform);
                 m_Transform.m_Parent = null;

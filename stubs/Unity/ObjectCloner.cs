@@ -15,8 +15,8 @@ namespace UnityEngine
 
     /// <summary>
     /// Instantiate's deep copy: the GameObject hierarchy is rebuilt, every component is created anew
-    /// and copied field by field (all instance fields of its type chain, public and private, except
-    /// engine bookkeeping), and every reference that pointed at a GameObject or Component of the
+    /// and copied field by field (all the state of the engine's own types except its bookkeeping;
+    /// of scripts only public fields, as Unity serializes them), and every reference that pointed at a GameObject or Component of the
     /// original hierarchy is pointed at its copy. Arrays and List&lt;T&gt; fields are copied with their
     /// elements remapped; [Serializable] plain classes and UnityEvents are copied by value; other references are shared.
     /// Awake and OnEnable then run on the copy when it is active in the hierarchy.
@@ -109,10 +109,22 @@ namespace UnityEngine
             {
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsDefined(typeof(NoCloneAttribute), false)) continue;
+                    if (f.IsDefined(typeof(NoCloneAttribute), false) || !Serialized(t, f)) continue;
                     f.SetValue(target, Remap(f.GetValue(source), map));
                 }
             }
+        }
+
+        /// <summary>
+        /// What Unity serializes, and so copies: all the state of its own types (UnityEngine, TMPro), but of
+        /// a script (the game's, a plug-in's) only the public, non-readonly fields. A script's private fields
+        /// keep the values its constructor gave the copy.
+        /// </summary>
+        private static bool Serialized(Type declaring, FieldInfo f)
+        {
+            string ns = declaring.Namespace ?? string.Empty;
+            return ns.StartsWith("UnityEngine", StringComparison.Ordinal) || ns.StartsWith("TMPro", StringComparison.Ordinal)
+                || (f.IsPublic && !f.IsInitOnly);
         }
 
         private static object Remap(object value, Dictionary<object, object> map)

@@ -24,8 +24,9 @@ public sealed class Game
     {
         ManualLogSource.LineWritten += line => { lock (Log) Log.Add(line); };
         Plugin = Chainloader.LoadPlugin<Plugin>(ConfigDirectory);
-        Gui = new GameObject("GUIManager").AddComponent<GUIManager>();
+        // The scout samples its input before the HUD reads it, as in the game.
         Scout = NewScout("Scout");
+        Gui = new GameObject("GUIManager").AddComponent<GUIManager>();
         Character.localCharacter = Scout;
         Character.observedCharacter = Scout;
         Frame();

@@ -210,10 +210,15 @@ public class Item : MonoBehaviour, IInteractible
             inFlight = false;
             if (rig != null) rig.linearVelocity = Vector3.zero;
 
+            // The contact goes to the item's parts that react to collisions, as physics would send it.
+            var collision = new Collision(hit.collider, flightVelocity,
+                new ContactPoint(hit.point, hit.normal, colliders.Length > 0 ? colliders[0] : null, hit.collider));
             ItemImpactSFX sfx = GetComponentInChildren<ItemImpactSFX>();
             if (sfx != null)
-                sfx.OnCollisionEnter(new Collision(hit.collider, flightVelocity,
-                    new ContactPoint(hit.point, hit.normal, colliders.Length > 0 ? colliders[0] : null, hit.collider)));
+                sfx.OnCollisionEnter(collision);
+            MagicBean bean = GetComponent<MagicBean>();
+            if (bean != null)
+                bean.OnCollisionEnter(collision);
             return;
         }
 
