@@ -118,28 +118,31 @@ public sealed class CarryTeammateTests(Game game)
         Backpack backpack = NewBackpackPrefab("CarryKeepBackpack");
         Item rope = ItemDatabase.GetOrCreate("CarryKeepRope");
         rope.CarryWeight = 2;
-        a.player.backpackSlot.prefab = backpack;
         a.player.itemSlots[0].prefab = rope;
         a.refs.items.EquipSlot(Optionable<byte>.Some(0));
         int backpacksBefore = Object.FindObjectsByType<Backpack>(FindObjectsSortMode.None).Length;
         try
         {
             Game.Frame();
+            float ropeOnly = a.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Weight);
+            a.player.backpackSlot.prefab = backpack;
+            Game.Frame();
             float withBackpack = a.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Weight);
+            Assert.True(withBackpack > ropeOnly);
 
             a.refs.carriying.StartCarry(b);
             Game.Frame();
             Assert.Same(b, a.data.carriedPlayer);
             Assert.Equal("CarryKeepBackpack", a.player.backpackSlot.prefab?.name);
             Assert.Equal(backpacksBefore, Object.FindObjectsByType<Backpack>(FindObjectsSortMode.None).Length);
-            Assert.Equal(withBackpack - 4 * 0.025f, a.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Weight), 4);
+            Assert.Equal(ropeOnly, a.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Weight));
             Assert.Equal(Optionable<byte>.Some(3), a.refs.items.currentSelectedSlot);
             Assert.Null(a.data.currentItem);
 
             a.refs.carriying.Drop(b);
             Game.Frame();
             Assert.True(a.refs.items.currentSelectedSlot.IsNone);
-            Assert.Equal(withBackpack, a.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Weight), 4);
+            Assert.Equal(withBackpack, a.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Weight));
         }
         finally
         {

@@ -20,6 +20,7 @@ public sealed class StaminaNumbersTests(Game game)
         var afflictions = game.Scout.refs.afflictions;
         int places = StaminaNumbersFeature.DecimalPlaces.Value;
         float rate = afflictions.poisonReductionPerSecond;
+        (float stamina, float extra) = (data.currentStamina, data.extraStamina);
         try
         {
             StaminaNumbersFeature.DecimalPlaces.Value = 1;
@@ -37,7 +38,7 @@ public sealed class StaminaNumbersTests(Game game)
             StaminaNumbersFeature.DecimalPlaces.Value = places;
             afflictions.poisonReductionPerSecond = rate;
             afflictions.ClearAllStatus(false);
-            data.currentStamina = 1f;
+            (data.currentStamina, data.extraStamina) = (stamina, extra);
             data.petrifyAmount = 0f;
             Game.Run(0.1f);
         }
