@@ -133,7 +133,7 @@ public sealed class CarryTeammateTests(Game game)
             a.refs.carriying.StartCarry(b);
             Game.Frame();
             Assert.Same(b, a.data.carriedPlayer);
-            Assert.Equal("CarryKeepBackpack", a.player.backpackSlot.prefab?.name);
+            Assert.Same(backpack, a.player.backpackSlot.prefab);
             Assert.Equal(backpacksBefore, Object.FindObjectsByType<Backpack>(FindObjectsSortMode.None).Length);
             Assert.Equal(ropeOnly, a.refs.afflictions.GetCurrentStatus(CharacterAfflictions.STATUSTYPE.Weight));
             Assert.Equal(Optionable<byte>.Some(3), a.refs.items.currentSelectedSlot);
