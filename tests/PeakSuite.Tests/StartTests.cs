@@ -25,7 +25,12 @@ public sealed class StartTests(Game game)
         Assert.Contains("[Settings]", cfg);
         Assert.Contains("Key = F4", cfg);
         Assert.Contains("[Hud]", cfg);
-        foreach (Feature feature in Plugin.Features) Assert.Contains($"[{feature.Id}]", cfg);
+        foreach (Feature feature in Plugin.Features)
+        {
+            Assert.Contains($"[{feature.Id}]", cfg);
+            Assert.Contains($"[Info   : PeakSuite] [{feature.Id}] enabled.", Game.Log);
+        }
+        Assert.Contains("[Info   : PeakSuite] PeakSuite 1.0.0 loaded with 11 features.", Game.Log);
 
         Assert.Equal("PeakSuiteHud", HudRoot.Current.name);
         Assert.Same(game.Gui.hudCanvas.transform, HudRoot.Current.parent);
