@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BepInEx.Bootstrap;
 using BepInEx.Logging;
+using HarmonyLib;
 using PeakSuite;
+using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
+using UnityEngine.UI;
 using Xunit;
 
 namespace PeakSuite.Tests;
@@ -23,6 +27,9 @@ public sealed class Game
     public Game()
     {
         ManualLogSource.LineWritten += line => { lock (Log) Log.Add(line); };
+        // One feature starts disabled in the file, to be switched on from the settings window below.
+        Directory.CreateDirectory(ConfigDirectory);
+        File.WriteAllText(ConfigPath, "[ThrowPreview]\nEnabled = false\n");
         Plugin = Chainloader.LoadPlugin<Plugin>(ConfigDirectory);
         // The scout samples its input before the HUD reads it, as in the game.
         Scout = NewScout("Scout");
@@ -30,7 +37,18 @@ public sealed class Game
         Character.localCharacter = Scout;
         Character.observedCharacter = Scout;
         Frame();
+
+        ThrowPreviewPatchedAtLoad = Harmony.GetPatchInfo(AccessTools.Method(typeof(Item), "RPC_SetThrownData")) != null;
+        Tap(Key.F4);
+        Click("Throw preview");
+        Click("On", "Off");
+        Click("General");
+        Tap(Key.F4);
+        Run(0.3f);
     }
+
+    /// <summary>Whether the feature disabled in the file had patches before the window switched it on.</summary>
+    public bool ThrowPreviewPatchedAtLoad { get; }
 
     public Plugin Plugin { get; }
     public GUIManager Gui { get; }
@@ -47,6 +65,12 @@ public sealed class Game
     {
         for (float t = 0f; t < seconds; t += 1f / 60f) Frame();
     }
+
+    /// <summary>Clicks the first settings-window button labelled with one of these texts.</summary>
+    private static void Click(params string[] labels) =>
+        UnityEngine.Object.FindObjectsByType<Button>(FindObjectsSortMode.None)
+            .First(button => labels.Contains(button.GetComponentsInChildren<TextMeshProUGUI>().Last().text))
+            .onClick.Invoke();
 
     /// <summary>Presses a key for one frame, then releases it on the next.</summary>
     public static void Tap(Key key)

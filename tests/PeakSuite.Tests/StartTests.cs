@@ -28,8 +28,12 @@ public sealed class StartTests(Game game)
         foreach (Feature feature in Plugin.Features)
         {
             Assert.Contains($"[{feature.Id}]", cfg);
-            Assert.Contains($"[Info   : PeakSuite] [{feature.Id}] enabled.", Game.Log);
+            if (feature.Id != "ThrowPreview") Assert.Contains($"[Info   : PeakSuite] [{feature.Id}] enabled.", Game.Log);
         }
+        // Disabled in the file, it had no patches until the settings window switched it on (Game's load).
+        Assert.Contains("[Info   : PeakSuite] [ThrowPreview] disabled in config, patches skipped.", Game.Log);
+        Assert.False(game.ThrowPreviewPatchedAtLoad);
+        Assert.Contains("[Info   : PeakSuite] [ThrowPreview] enabled from the settings window.", Game.Log);
         Assert.Contains("[Info   : PeakSuite] PeakSuite 1.0.0 loaded with 11 features.", Game.Log);
 
         Assert.Equal("PeakSuiteHud", HudRoot.Current.name);
