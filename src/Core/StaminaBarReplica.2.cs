@@ -47,7 +47,7 @@ namespace PeakSuite.Core
                 petrified |= visible && entry.Bar.isPetrify;
                 // Small but visible segments keep the game's minimum width so their icon still
                 // fits.
-                if (visible) entry.Bar.width = Mathf.Max(full * value, parts.minAfflictionWidth);
+                if (visible) entry.Bar.width = Width(entry.Bar.rtf, Mathf.Max(full * value, parts.minAfflictionWidth));
                 HudStyle.SetText(entry.Label, showSegmentNumbers && visible ? Points(value) : string.Empty);
             }
             // Runs after the segment loop because it needs the petrify result.

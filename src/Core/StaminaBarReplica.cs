@@ -168,8 +168,9 @@ internal sealed partial class StaminaBarReplica
             isPetrified |= isShown && entry.Bar.isPetrify;
             if (isShown)
             {
-                // Width is written only while shown, so a hidden segment keeps its last width.
-                entry.Bar.width = Mathf.Max(full * value, parts.minAfflictionWidth);
+                // Width is written only while shown, so a hidden segment keeps its last width. The
+                // copy's BarAffliction is switched off, so the rect is sized here as well.
+                entry.Bar.width = Width(entry.Bar.rtf, Mathf.Max(full * value, parts.minAfflictionWidth));
             }
 
             HudStyle.SetText(entry.Label, showSegmentNumbers && isShown ? HudFormat.BarValue(value, decimals) : string.Empty);

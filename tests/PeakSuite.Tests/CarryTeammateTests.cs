@@ -63,6 +63,29 @@ public sealed class CarryTeammateTests(Game game)
     }
 
     [Fact]
+    public void AnAwakeCarryOutlastsTheGameDistanceDropButAPassedOutOneDoesNot()
+    {
+        Character a = game.Scout, b = Teammate("CarryDistB", 1f);
+        try
+        {
+            a.refs.carriying.StartCarry(b);
+            b.transform.position = a.transform.position + new Vector3(6f, 0f, 0f);
+            Game.Frame();
+            Assert.Same(b, a.data.carriedPlayer);
+
+            b.PassOut();
+            Game.Frame();
+            Assert.Null(a.data.carriedPlayer);
+        }
+        finally
+        {
+            a.refs.carriying.Drop(b);
+            Object.DestroyImmediate(b.gameObject);
+            Game.Frame();
+        }
+    }
+
+    [Fact]
     public void TheCarriedLocalScoutIsDroppedWhenForbiddenOrJumpingAndCannotMoveOrSelectASlot()
     {
         Character self = game.Scout, carrier = Teammate("CarryCarrier", 1f);

@@ -49,7 +49,7 @@ public sealed class TeammateStatusTests(Game game)
     {
         var bar = game.Gui.bar;
         int children = bar.transform.parent.GetComponentsInChildren<Transform>(true).Length;
-        WithTeammate(_ =>
+        WithTeammate(mate =>
         {
             var replica = Replica();
             Assert.NotNull(replica);
@@ -57,8 +57,12 @@ public sealed class TeammateStatusTests(Game game)
             Assert.Equal("62.0", Label(replica, "PeakSuite_ReplicaStamina"));
             Assert.Equal("20.0", Label(replica, "PeakSuite_ReplicaHunger"));
             var parts = replica.GetComponentInChildren<StaminaBar>(true);
-            Assert.True(parts.afflictions.Single(a => a.afflictionType == STATUS.Hunger).gameObject.activeSelf);
+            var hunger = parts.afflictions.Single(a => a.afflictionType == STATUS.Hunger);
+            Assert.True(hunger.gameObject.activeSelf);
             Assert.False(parts.extraBar.gameObject.activeSelf);
+            mate.refs.afflictions.SetStatus(STATUS.Hunger, 0.3f);
+            Game.Run(0.1f);
+            Assert.Equal(180f, hunger.rtf.sizeDelta.x, 2);
 
             // The game's own bar still shows the local scout (stamina 1, no hunger) with all its parts.
             Assert.True(bar.enabled);

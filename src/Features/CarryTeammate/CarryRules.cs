@@ -156,8 +156,8 @@ internal static class CarryRules
                 return true;
             }
 
-            // A dead target or a downed carrier also stays with vanilla.
-            return target.data.dead || ___character.data.fullyPassedOut || ___character.data.dead;
+            // A dead or passed-out target, or a downed carrier, also stays with vanilla.
+            return target.data.dead || target.data.fullyPassedOut || ___character.data.fullyPassedOut || ___character.data.dead;
         }
 
         /// <summary>

@@ -71,7 +71,8 @@ namespace PeakSuite.Features.ItemStats
             // The drowsy part is added only when both its rate and its duration are positive.
             if (drowsyAfter != null && drowsyAfter.statusPerSecond > 0f && drowsyAfter.totalTime > 0f)
             {
-                text += Pick("，結束後睏倦每秒 +" + Points(drowsyAfter.statusPerSecond) + "，持續 " + Seconds(drowsyAfter.totalTime) + " 秒", ", then drowsiness +" + Points(drowsyAfter.statusPerSecond) + "/s for " + Seconds(drowsyAfter.totalTime) + " s");
+                string rate = Points(ItemEffects.WithDamageSetting(CharacterAfflictions.STATUSTYPE.Drowsy, drowsyAfter.statusPerSecond));
+                text += Pick("，結束後睏倦每秒 +" + rate + "，持續 " + Seconds(drowsyAfter.totalTime) + " 秒", ", then drowsiness +" + rate + "/s for " + Seconds(drowsyAfter.totalTime) + " s");
             }
             return text + ClimbDelay(climbDelay);
         }

@@ -129,8 +129,8 @@ internal sealed partial class ItemStatsCard
         // With no weight, uses or fuel, the meta line is hidden and takes no space.
         SetActive(meta.gameObject, metaText.Length > 0);
 
-        HudStyle.SetText(description, HudFormat.KeepNumbersTogether(descriptionText));
-        SetActive(description.gameObject, descriptionText.Length > 0);
+        HudStyle.SetText(description, HudFormat.KeepNumbersTogether(descriptionText ?? string.Empty));
+        SetActive(description.gameObject, !string.IsNullOrEmpty(descriptionText));
 
         // The divider and the lines hide together, so an item without effects shows no dangling
         // divider.
