@@ -79,19 +79,19 @@ internal static class HudShapes
                 );
 
                 // A distance of -0.5 gives full coverage, 0 gives half, and 0.5 gives none.
-                float a = Mathf.Clamp01(0.5f - distance);
+                float coverage = Mathf.Clamp01(0.5f - distance);
 
                 if (thickness > 0f)
                 {
                     // A second ramp facing the other way fades the inside out about thickness
                     // pixels in. At 3 pixels in (distance -3) coverage is half, which leaves a
                     // ring.
-                    a *= Mathf.Clamp01(distance + thickness + 0.5f);
+                    coverage *= Mathf.Clamp01(distance + thickness + 0.5f);
                 }
 
                 // Pixels are white and carry only coverage, so the colour comes from the Image
                 // tint.
-                pixels[(x * TextureSize) + y] = new Color32(255, 255, 255, (byte)Mathf.RoundToInt(a * 255f));
+                pixels[(x * TextureSize) + y] = new Color32(255, 255, 255, (byte)Mathf.RoundToInt(coverage * 255f));
             }
         }
 
@@ -100,7 +100,7 @@ internal static class HudShapes
         texture.Apply(updateMipmaps: false, makeNoLongerReadable: true);
 
         // The 9-slice border covers the whole baked corner plus one pixel.
-        const float Centre = BakedRadius + 1f;
+        const float Border = BakedRadius + 1f;
         var sprite = Sprite.Create(
             texture,
             new Rect(0f, 0f, TextureSize, TextureSize),
@@ -108,7 +108,7 @@ internal static class HudShapes
             pixelsPerUnit: 100f,
             extrude: 0,
             SpriteMeshType.FullRect,
-            new Vector4(Centre, Centre, Centre, Centre)
+            new Vector4(Border, Border, Border, Border)
         );
         sprite.name = name;
         // HideAndDontSave also keeps unused-asset cleanup from unloading the cached sprite.

@@ -164,10 +164,10 @@ internal sealed class SettingsWindow : MenuWindow
         // to be destroyed.
         capturing = null;
 
-        for (int index2 = 0; index2 < pageButtons.Count; index2++)
+        for (int buttonIndex = 0; buttonIndex < pageButtons.Count; buttonIndex++)
         {
-            pageButtons[index2].GetComponentInChildren<TextMeshProUGUI>().text = pages[index2].Name;
-            SettingControls.Tint(pageButtons[index2], index2 == currentPage ? SettingControls.SelectedColor : SettingControls.Idle);
+            pageButtons[buttonIndex].GetComponentInChildren<TextMeshProUGUI>().text = pages[buttonIndex].Name;
+            SettingControls.Tint(pageButtons[buttonIndex], buttonIndex == currentPage ? SettingControls.SelectedColor : SettingControls.Idle);
         }
 
         Page page = pages[currentPage];

@@ -52,16 +52,16 @@ namespace PeakSuite.Features.CarryTeammate
         // Runs on the local carrier every CharacterCarrying update.
         private static void KeepHidden(Character character)
         {
-            var d = character.data;
+            var data = character.data;
 
-            if (d.carriedPlayer != null)
+            if (data.carriedPlayer != null)
             {
                 // Re-selects only when no slot is selected at all, so a slot the player picks on
                 // purpose is left alone.
-                bool emptyHanded = d.currentItem == null && character.refs.items.currentSelectedSlot.IsNone;
+                bool emptyHanded = data.currentItem == null && character.refs.items.currentSelectedSlot.IsNone;
                 // The interval keeps this from sending an RPC every frame until the selection
                 // shows up.
-                if (!d.dead && emptyHanded && !character.player.backpackSlot.IsEmpty()
+                if (!data.dead && emptyHanded && !character.player.backpackSlot.IsEmpty()
                     && Time.unscaledTime - lastSelectTime > ReselectInterval)
                     SelectBackpackSlotEmptyHanded(character);
                 return;
@@ -72,7 +72,7 @@ namespace PeakSuite.Features.CarryTeammate
             hasSelectedForCarry = false;
             // Only when the slot is still selected and the hand is empty, so an item taken out
             // meanwhile stays in hand.
-            if (!d.dead && d.currentItem == null && IsBackpackSlotSelected(character))
+            if (!data.dead && data.currentItem == null && IsBackpackSlotSelected(character))
                 character.refs.items.EquipSlot(Optionable<byte>.None);
         }
 

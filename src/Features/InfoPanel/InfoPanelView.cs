@@ -233,11 +233,11 @@ namespace PeakSuite.Features.InfoPanel {
 
             var goal = RunInfo.NextGoal();
             if (goal.HasValue) {
-                var (name, heightMeters2) = goal.Value;
+                var (name, goalMeters) = goal.Value;
                 // A goal with a null name falls back to the generic campfire label.
-                value += Separator() + (name ?? InfoPanelText.Campfire) + " " + HudFormat.Meters(heightMeters2);
+                value += Separator() + (name ?? InfoPanelText.Campfire) + " " + HudFormat.Meters(goalMeters);
 
-                float toGo = heightMeters2 - heightMeters;
+                float toGo = goalMeters - heightMeters;
                 // Under one metre left, or once the climber is above the goal, the "to go" note is
                 // left off, so no zero or negative distance is shown.
                 if (toGo >= 1f) {
@@ -255,18 +255,18 @@ namespace PeakSuite.Features.InfoPanel {
                 return;
             }
 
-            DayNightState night = state.Value;
-            string countdown = HudFormat.Countdown(night.SecondsToSwitch);
-            string detail = (night.IsDay ? InfoPanelText.Daytime : InfoPanelText.Nighttime)
+            DayNightState dayNight = state.Value;
+            string countdown = HudFormat.Countdown(dayNight.SecondsToSwitch);
+            string detail = (dayNight.IsDay ? InfoPanelText.Daytime : InfoPanelText.Nighttime)
                           + Separator()
-                          + (night.IsDay ? InfoPanelText.Nightfall(countdown) : InfoPanelText.Dawn(countdown));
-            if (night.IsColdNight) {
+                          + (dayNight.IsDay ? InfoPanelText.Nightfall(countdown) : InfoPanelText.Dawn(countdown));
+            if (dayNight.IsColdNight) {
                 detail += Separator() + "<color=#" + HudStyle.Hex(ColdText) + ">" + InfoPanelText.ColdNight + "</color>";
             }
 
             // At night the value is drawn in the lighter passed-area colour rather than the
             // primary one, which marks night at a glance.
-            dayRow.Show(InfoPanelText.Day(night.Day), detail, night.IsDay ? HudStyle.PrimaryText : PassedArea);
+            dayRow.Show(InfoPanelText.Day(dayNight.Day), detail, dayNight.IsDay ? HudStyle.PrimaryText : PassedArea);
         }
 
         private void RefreshHazards(Character character) {

@@ -50,8 +50,8 @@ namespace PeakSuite.Features.ItemStats
                     return Pick("防曬 " + seconds + " 秒：烈日不會讓你變熱，熔岩等其他熱源照常", "Sunscreen for " + seconds + " s: the sun no longer heats you; lava and other heat still do");
                 case Peak.Afflictions.Affliction_RadiateInfiniteStam radiant:
                     return Pick(seconds + " 秒內，周圍 " + Meters(radiant.radius) + " 內的人（含自己）體力無限", "For " + seconds + " s everyone within " + Meters(radiant.radius) + " (you too) has infinite stamina");
-                case Peak.Afflictions.Affliction_MassSuperJump radiant:
-                    return Pick("周圍 " + Meters(radiant.radius) + " 內的人（含自己）被往上彈，接著低重力 " + Seconds(radiant.lowGravTime) + " 秒", "Launches everyone within " + Meters(radiant.radius) + " (you too) upward, then low gravity for " + Seconds(radiant.lowGravTime) + " s");
+                case Peak.Afflictions.Affliction_MassSuperJump superJump:
+                    return Pick("周圍 " + Meters(superJump.radius) + " 內的人（含自己）被往上彈，接著低重力 " + Seconds(superJump.lowGravTime) + " 秒", "Launches everyone within " + Meters(superJump.radius) + " (you too) upward, then low gravity for " + Seconds(superJump.lowGravTime) + " s");
                 case Peak.Afflictions.Affliction_DoubleJumpAmulet extraJump:
                     return Pick("在空中可以再跳 " + extraJump.stacks + " 次", extraJump.stacks + " extra jump(s) in mid-air");
                 case Peak.Afflictions.Affliction_Exhaustion exhaustion:

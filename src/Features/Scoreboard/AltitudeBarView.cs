@@ -83,8 +83,8 @@ namespace PeakSuite.Features.Scoreboard
             if (root.gameObject.activeSelf != show) root.gameObject.SetActive(show);
             if (!show) return;
 
-            var s = ScoreboardFeature.AltitudeBarScale.Value;
-            root.localScale = new Vector3(s, s, 1f);
+            var scale = ScoreboardFeature.AltitudeBarScale.Value;
+            root.localScale = new Vector3(scale, scale, 1f);
             root.anchoredPosition = new Vector2(-EdgeMargin, 0f);
 
             UpdatePins(self);
@@ -161,9 +161,9 @@ namespace PeakSuite.Features.Scoreboard
                 if (campfire == null) continue;
 
                 var tick = NewImage("Campfire", bar, new Color(1f, 0.78f, 0.35f, 0.95f));
-                var f = Fraction(campfire.transform.position.y);
-                tick.rectTransform.anchorMin = new Vector2(0f, f);
-                tick.rectTransform.anchorMax = new Vector2(1f, f);
+                var fraction = Fraction(campfire.transform.position.y);
+                tick.rectTransform.anchorMin = new Vector2(0f, fraction);
+                tick.rectTransform.anchorMax = new Vector2(1f, fraction);
                 // Anchors span the full width at one height; the positive size delta widens the
                 // tick by TickOverhang on each side and gives it a height of three.
                 tick.rectTransform.sizeDelta = new Vector2(TickOverhang * 2f, 3f);

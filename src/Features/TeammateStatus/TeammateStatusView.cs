@@ -159,12 +159,12 @@ internal sealed partial class TeammateStatusView : MonoBehaviour
 
         // includeInactive finds the component even on inactive children. A miss is not cached, so
         // the search repeats each frame.
-        var affliction = character.GetComponentInChildren<IsLookedAt>(true);
-        if (affliction == null || affliction.playerNamePos == null)
+        var lookedAt = character.GetComponentInChildren<IsLookedAt>(true);
+        if (lookedAt == null || lookedAt.playerNamePos == null)
             return null;
 
-        nameAnchors[character] = affliction.playerNamePos;
-        return affliction.playerNamePos;
+        nameAnchors[character] = lookedAt.playerNamePos;
+        return lookedAt.playerNamePos;
     }
 
     /// <summary>
@@ -218,8 +218,8 @@ internal sealed partial class TeammateStatusView : MonoBehaviour
         var text = sample != null && sample.Length > 0 && sample[0] != null ? sample[0].text : null;
         // With no name text to sample, 30 pixels is used.
         if (text == null) return 30f;
-        var pixels = text.canvas != null ? text.canvas.scaleFactor : 1f;
-        return text.fontSize * pixels * EstimatedNameHeightPerFontSize;
+        var scaleFactor = text.canvas != null ? text.canvas.scaleFactor : 1f;
+        return text.fontSize * scaleFactor * EstimatedNameHeightPerFontSize;
     }
 
     /// <summary>

@@ -5,7 +5,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.Rendering;
 using UnityEngine.UI;
-using P = PeakSuite.Core.HudStyle;
 
 namespace PeakSuite.Features.ThrowPreview;
 
@@ -132,7 +131,7 @@ internal sealed class WorldLine
         }
 
         // Opacity from the shared HUD style is applied before the color is compared and set.
-        SetColor(P.WithOpacity(color));
+        SetColor(HudStyle.WithOpacity(color));
 
         front.positionCount = count;
         front.SetPositions(points);
@@ -342,7 +341,7 @@ internal sealed class WorldLabel
     {
         root = hudRoot;
 
-        label = P.CreateLabel(name, hudRoot, FontSize);
+        label = HudStyle.CreateLabel(name, hudRoot, FontSize);
 
         // Centered anchors make the anchored position an offset from the canvas center.
         label.rectTransform.anchorMin = label.rectTransform.anchorMax = new Vector2(0.5f, 0.5f);
@@ -363,8 +362,8 @@ internal sealed class WorldLabel
             return;
         }
 
-        P.SetText(label, text);
-        label.color = P.WithOpacity(color);
+        HudStyle.SetText(label, text);
+        label.color = HudStyle.WithOpacity(color);
         label.rectTransform.anchoredPosition = position + Offset;
 
         if (!label.gameObject.activeSelf)
@@ -511,7 +510,7 @@ internal sealed class VineMarker
 
     public void Show(in VinePrediction vine, Camera camera)
     {
-        var color = vine.IsWalkable ? P.GoodText : P.BadText;
+        var color = vine.IsWalkable ? HudStyle.GoodText : HudStyle.BadText;
 
         // The stem is a straight segment from start to end; the vine's shape is not followed.
         stemPoints[0] = vine.Start;
