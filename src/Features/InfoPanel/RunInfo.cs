@@ -49,7 +49,7 @@ namespace PeakSuite.Features.InfoPanel
             var campfireRoot = map.segments[map.currentSegment].segmentCampfire;
             var campfire = campfireRoot != null ? campfireRoot.GetComponentInChildren<Campfire>(true) : null;
             if (campfire != null)
-                return ((string)null, HudFormat.WorldToMeters(campfire.transform.position.y));
+                return (null, HudFormat.WorldToMeters(campfire.transform.position.y));
 
             var progress = Singleton<MountainProgressHandler>.Instance;
             if (progress == null || progress.progressPoints == null) return null;
@@ -83,7 +83,7 @@ namespace PeakSuite.Features.InfoPanel
                 current = names.Count - 1;
             }
 
-            return ((IReadOnlyList<string>)names, current);
+            return (names, current);
         }
 
         public static DayNightState? DayNight()

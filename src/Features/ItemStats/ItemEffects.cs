@@ -280,7 +280,7 @@ internal static class ItemEffects
                     StatKind.Status,
                     CharacterAfflictions.STATUSTYPE.Petrify,
                     maxSigned,
-                    lowPoints: Mathf.Approximately(minSigned, maxSigned) ? (float?)null : minSigned,
+                    lowPoints: Mathf.Approximately(minSigned, maxSigned) ? null : minSigned,
                     qualifier: Qualifier(timing)),
                 timing);
         }

@@ -252,10 +252,8 @@ internal sealed partial class ItemStatsCard
     /// </summary>
     private static RawImage CreateIconFrame(Transform parent)
     {
-        const float frameSize = IconFrameSize;
-
         var frame = HudCard.NewRect("IconFrame", parent);
-        HudCard.FixSize(frame, frameSize, frameSize);
+        HudCard.FixSize(frame, IconFrameSize, IconFrameSize);
         // The fill, the rim, then the icon are separate children in that order, so each draws over
         // the one before.
         HudShapes.AddRounded(frame.gameObject, HudShapes.Fill, HudStyle.WithOpacity(FrameFill), 10f);
@@ -319,9 +317,7 @@ internal sealed partial class ItemStatsCard
             icon = iconRect.gameObject.AddComponent<Image>();
             icon.raycastTarget = false;
 
-            const float textFontSize = LabelFontSize;
-
-            label = HudStyle.CreateLabel("Label", row, textFontSize, CardOutlineScale, true);
+            label = HudStyle.CreateLabel("Label", row, LabelFontSize, CardOutlineScale, true);
             label.alignment = TextAlignmentOptions.Left;
 
             detail = HudStyle.CreateLabel("Detail", row, DetailFontSize, CardOutlineScale, true);

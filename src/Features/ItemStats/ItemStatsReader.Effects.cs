@@ -94,7 +94,7 @@ internal static partial class ItemStatsReader
             float max = gem.maxPetrify * 100f;
             AddPoints(lines, new StatLine(
                 StatKind.Status, CharacterAfflictions.STATUSTYPE.Petrify, max,
-                lowPoints: Mathf.Approximately(min, max) ? null : (float?)min));
+                lowPoints: Mathf.Approximately(min, max) ? null : min));
         }
     }
 

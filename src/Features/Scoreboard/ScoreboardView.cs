@@ -172,8 +172,7 @@ internal sealed class ScoreboardView : MonoBehaviour
     {
         RunManager runManager = RunManager.Instance;
         // With no run manager the subtitle is left empty.
-        string time = runManager != null ? HudFormat.Elapsed(runManager.TimeSinceRunStarted) : string.Empty;
-        return time;
+        return runManager != null ? HudFormat.Elapsed(runManager.TimeSinceRunStarted) : string.Empty;
     }
 
     private void BuildHeader()
