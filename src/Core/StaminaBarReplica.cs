@@ -36,10 +36,10 @@ internal sealed partial class StaminaBarReplica
         Root = root;
         this.parts = parts;
 
-        staminaLabel = HudStyle.CreateBarLabel("PeakSuite_ReplicaStamina", parts.staminaBar, 30f * textScale,
-            BarTextColor.For("Stamina", parts.staminaBar));
-        extraLabel = HudStyle.CreateBarLabel("PeakSuite_ReplicaExtra", parts.extraBarStamina, 30f * textScale,
-            BarTextColor.For("ExtraStamina", parts.extraBarStamina));
+        staminaLabel = HudStyle.CreateBarLabel("PeakSuite_ReplicaStamina", parts.staminaBar, HudStyle.BarValueFontSize * textScale,
+            BarTextColor.For(BarTextColor.StaminaKey, parts.staminaBar));
+        extraLabel = HudStyle.CreateBarLabel("PeakSuite_ReplicaExtra", parts.extraBarStamina, HudStyle.BarValueFontSize * textScale,
+            BarTextColor.For(BarTextColor.ExtraKey, parts.extraBarStamina));
 
         foreach (BarAffliction segment in StatusIcons.FindSegments(parts))
         {
@@ -51,7 +51,7 @@ internal sealed partial class StaminaBarReplica
             }
 
             CharacterAfflictions.STATUSTYPE type = StatusIcons.TypeOf(segment);
-            TextMeshProUGUI label = HudStyle.CreateBarLabel("PeakSuite_Replica" + type, segment.rtf, 24f * textScale,
+            TextMeshProUGUI label = HudStyle.CreateBarLabel("PeakSuite_Replica" + type, segment.rtf, HudStyle.BarSegmentFontSize * textScale,
                 BarTextColor.For(type.ToString(), segment.rtf, segment.icon));
             segments.Add(new Segment(segment, type, label));
         }
@@ -152,7 +152,7 @@ internal sealed partial class StaminaBarReplica
         float statusSum = character.refs.afflictions.statusSum;
         // The outline never gets shorter than the full bar plus 14. For example, statusSum 1.2 and
         // full 600 give 734.
-        Width(parts.staminaBarOutline, 14f + Mathf.Max(1f, statusSum) * full);
+        Width(parts.staminaBarOutline, OutlinePadding + Mathf.Max(1f, statusSum) * full);
         // A sum only just above 1 does not yet show the overflow bar.
         SetActive(parts.staminaBarOutlineOverflowBar, statusSum > 1.005f);
 
@@ -160,7 +160,7 @@ internal sealed partial class StaminaBarReplica
         foreach (Segment entry in segments)
         {
             float value = ReadSegment(character, entry);
-            bool isShown = value > 0.01f;
+            bool isShown = value > SegmentThreshold;
             SetActive(entry.Bar.rtf, isShown);
 
             // Petrification only counts while its segment is shown. ShowExtra uses it to keep the
@@ -201,16 +201,16 @@ internal sealed partial class StaminaBarReplica
         }
 
         // Reset on every call. LowestPoint assumes this same 45 height.
-        parts.extraBar.sizeDelta = new Vector2(45f, 45f);
+        parts.extraBar.sizeDelta = new Vector2(ExtraBoxSize, ExtraBoxSize);
 
         float value = Mathf.Max(0f, extra * full);
         // When petrified, the outline spans the full bar; otherwise it spans the fill plus 12, at
         // least 20. For example, extra 0.1 and full 600 give 72.
-        Width(parts.extraBarOutline, Mathf.Max(20f, (isPetrified ? full : value) + 12f));
+        Width(parts.extraBarOutline, Mathf.Max(ExtraOutlineMinWidth, (isPetrified ? full : value) + ExtraOutlinePadding));
 
         // The fill never goes below 6, and the check against 6.1 treats that floor as empty. For
         // example, extra 0.01 and full 600 give 6, which is hidden.
-        float fillWidth = Width(parts.extraBarStamina, Mathf.Max(6f, value));
+        float fillWidth = Width(parts.extraBarStamina, Mathf.Max(ExtraFillMinWidth, value));
         bool isFillShown = fillWidth > 6.1f;
         SetActive(parts.extraBarStamina, isFillShown);
         if (parts.extraStaminaIcon != null)
@@ -267,7 +267,7 @@ internal sealed partial class StaminaBarReplica
             // Uses the fixed 45 height rather than the rect, so the result holds even before
             // ShowExtra has first resized the box.
             float extraBottom = root.InverseTransformPoint(parts.extraBar.position).y
-                                - (parts.extraBar.pivot.y * 45f);
+                                - (parts.extraBar.pivot.y * ExtraBoxSize);
             lowest = Mathf.Min(lowest, extraBottom);
         }
 

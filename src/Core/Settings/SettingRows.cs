@@ -30,7 +30,7 @@ internal static class SettingRows
         RectTransform row = HudCard.Row("Row_" + entry.Definition.Key, list, 14f);
         row.gameObject.AddComponent<LayoutElement>().minHeight = RowHeight;
 
-        TextMeshProUGUI label = SettingControls.Text(row, SettingLabel.For(entry), 20f,
+        TextMeshProUGUI label = SettingControls.Text(row, SettingLabel.For(entry), SettingControls.FontSize,
             TextAlignmentOptions.Left, HudStyle.PrimaryText);
         HudCard.FixSize(label, LabelWidth, RowHeight);
 
@@ -65,7 +65,7 @@ internal static class SettingRows
                 else
                 {
                     SettingControls.Text(row, Convert.ToString(entry.BoxedValue, CultureInfo.InvariantCulture) ?? string.Empty,
-                        20f, TextAlignmentOptions.Left, HudStyle.MutedText);
+                        SettingControls.FontSize, TextAlignmentOptions.Left, HudStyle.MutedText);
                 }
 
                 break;
@@ -85,7 +85,7 @@ internal static class SettingRows
             SettingControls.Tint(button, entry.Value ? SettingControls.OnColor : SettingControls.Idle);
         }
 
-        button = SettingControls.Button(row, string.Empty, 110f, 34f, () =>
+        button = SettingControls.Button(row, string.Empty, 110f, SettingControls.ControlHeight, () =>
         {
             entry.Value = !entry.Value;
             Repaint();
@@ -110,7 +110,7 @@ internal static class SettingRows
             window.Changed(entry);
         });
 
-        shown = SettingControls.Text(row, SettingControls.Number(value), 20f,
+        shown = SettingControls.Text(row, SettingControls.Number(value), SettingControls.FontSize,
             TextAlignmentOptions.Right, HudStyle.HighlightText);
         HudCard.FixSize(shown, ValueWidth, RowHeight);
     }
@@ -119,7 +119,7 @@ internal static class SettingRows
     {
         TextMeshProUGUI label = null!;
 
-        SettingControls.Button(row, SettingControls.KeyName(entry.Value), WideControl, 34f,
+        SettingControls.Button(row, SettingControls.KeyName(entry.Value), WideControl, SettingControls.ControlHeight,
             () => window.BeginCapture(entry, label), out label);
     }
 
@@ -127,7 +127,7 @@ internal static class SettingRows
     {
         TextMeshProUGUI label = null!;
 
-        SettingControls.Button(row, SettingLabel.For((Enum)entry.BoxedValue), 220f, 34f, () =>
+        SettingControls.Button(row, SettingLabel.For((Enum)entry.BoxedValue), 220f, SettingControls.ControlHeight, () =>
         {
             Array values = Enum.GetValues(entry.SettingType);
             // The value after the last one wraps to the first: with 3 values, index 2 goes to 0.
@@ -153,7 +153,7 @@ internal static class SettingRows
     private static void AddAxis(Transform row, string axis, float value, Action<float> write, ConfigEntryBase entry,
         SettingsWindow window)
     {
-        TextMeshProUGUI label = SettingControls.Text(row, axis, 16f, TextAlignmentOptions.Right,
+        TextMeshProUGUI label = SettingControls.Text(row, axis, SettingControls.SmallFontSize, TextAlignmentOptions.Right,
             HudStyle.MutedText);
         HudCard.FixSize(label, 36f, RowHeight);
 

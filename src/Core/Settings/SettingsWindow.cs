@@ -268,7 +268,7 @@ internal sealed class SettingsWindow : MenuWindow
             HudStyle.HighlightText);
         SettingControls.Stretch(title.rectTransform);
 
-        TextMeshProUGUI hint = SettingControls.Text(header, string.Empty, 16f,
+        TextMeshProUGUI hint = SettingControls.Text(header, string.Empty, SettingControls.SmallFontSize,
             TextAlignmentOptions.Right, HudStyle.MutedText);
         SettingControls.Stretch(hint.rectTransform);
         hint.text = GameLanguage.Pick("改了立刻生效　·　F4 或 Esc 關閉", "Changes apply at once  ·  F4 or Esc to close");
@@ -346,7 +346,7 @@ internal sealed class SettingsWindow : MenuWindow
     {
         RectTransform layer = HudCard.NewRect("Layer", parent);
         SettingControls.Stretch(layer);
-        HudShapes.AddRounded(layer.gameObject, sprite, color, 14f);
+        HudShapes.AddRounded(layer.gameObject, sprite, color, HudCard.CornerRadius);
     }
 
     private sealed class Page

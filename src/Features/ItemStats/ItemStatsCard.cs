@@ -256,11 +256,11 @@ internal sealed partial class ItemStatsCard
         HudCard.FixSize(frame, IconFrameSize, IconFrameSize);
         // The fill, the rim, then the icon are separate children in that order, so each draws over
         // the one before.
-        HudShapes.AddRounded(frame.gameObject, HudShapes.Fill, HudStyle.WithOpacity(FrameFill), 10f);
+        HudShapes.AddRounded(frame.gameObject, HudShapes.Fill, HudStyle.WithOpacity(FrameFill), FrameRadius);
 
         var rim = HudCard.NewRect("Rim", frame);
         Stretch(rim, 0f);
-        HudShapes.AddRounded(rim.gameObject, HudShapes.Rim, HudStyle.WithOpacity(FrameRim), 10f);
+        HudShapes.AddRounded(rim.gameObject, HudShapes.Rim, HudStyle.WithOpacity(FrameRim), FrameRadius);
 
         var iconRect = HudCard.NewRect("Icon", frame);
         // An inset of 7 on every side leaves a 42×42 icon inside the 56×56 frame.
@@ -342,7 +342,7 @@ internal sealed partial class ItemStatsCard
             // uses a fixed colour rather than a status colour.
             var (sprite, colour, labelText) = line.Kind switch
             {
-                StatKind.ExtraStamina => (StatusIcons.ExtraStamina, StatusPalette.Parse("F2D04D"), ItemStatsText.ExtraStamina),
+                StatKind.ExtraStamina => (StatusIcons.ExtraStamina, StatusPalette.Parse(StatusPalette.ExtraStaminaHex), ItemStatsText.ExtraStamina),
                 StatKind.ClearAll => (null, HudStyle.GoodText, ItemStatsText.ClearsAllStatus),
                 _ => (StatusIcons.For(line.Status), StatusPalette.ColorFor(line.Status), ItemStatsText.Status(line.Status)),
             };
@@ -365,7 +365,7 @@ internal sealed partial class ItemStatsCard
             var extra = change.Kind == StatKind.ExtraStamina;
 
             SetIcon(extra ? StatusIcons.ExtraStamina : StatusIcons.For(change.Status),
-                extra ? StatusPalette.Parse("F2D04D") : StatusPalette.ColorFor(change.Status));
+                extra ? StatusPalette.Parse(StatusPalette.ExtraStaminaHex) : StatusPalette.ColorFor(change.Status));
 
             HudStyle.SetText(label, extra ? ItemStatsText.ExtraStamina : ItemStatsText.Status(change.Status));
 

@@ -39,11 +39,11 @@ internal sealed partial class StaminaNumbersView : MonoBehaviour
         feature = owner;
 
         // Each bar keeps its own colour so the numbers stay readable on it.
-        var size = 30f * StaminaNumbersFeature.TextScale.Value;
+        var size = HudStyle.BarValueFontSize * StaminaNumbersFeature.TextScale.Value;
         staminaLabel = HudStyle.CreateBarLabel("PeakSuite_Stamina", bar.staminaBar, size,
-            BarTextColor.For("Stamina", bar.staminaBar));
+            BarTextColor.For(BarTextColor.StaminaKey, bar.staminaBar));
         extraLabel = HudStyle.CreateBarLabel("PeakSuite_ExtraStamina", bar.extraBarStamina, size,
-            BarTextColor.For("ExtraStamina", bar.extraBarStamina));
+            BarTextColor.For(BarTextColor.ExtraKey, bar.extraBarStamina));
 
         foreach (var segment in StatusIcons.FindSegments(bar))
         {
@@ -54,7 +54,7 @@ internal sealed partial class StaminaNumbersView : MonoBehaviour
             var label = HudStyle.CreateBarLabel(
                 $"PeakSuite_{type}",
                 segment.rtf,
-                24f * StaminaNumbersFeature.TextScale.Value,
+                HudStyle.BarSegmentFontSize * StaminaNumbersFeature.TextScale.Value,
                 BarTextColor.For(type.ToString(), segment.rtf, segment.icon));
             segments.Add(new SegmentLabels(segment, type, label));
         }
