@@ -274,10 +274,10 @@ internal sealed class SettingsWindow : MenuWindow
         hint.text = GameLanguage.Pick("改了立刻生效　·　F4 或 Esc 關閉", "Changes apply at once  ·  F4 or Esc to close");
 
         pageList = Inset(panel, Padding, Width - SideWidth - Padding, HeaderHeight + Padding, FooterHeight + Padding);
-        VerticalLayoutGroup listSpacing = pageList.gameObject.AddComponent<VerticalLayoutGroup>();
-        listSpacing.spacing = 6f;
-        listSpacing.childControlWidth = listSpacing.childControlHeight = true;
-        listSpacing.childForceExpandWidth = listSpacing.childForceExpandHeight = false;
+        VerticalLayoutGroup listLayout = pageList.gameObject.AddComponent<VerticalLayoutGroup>();
+        listLayout.spacing = 6f;
+        listLayout.childControlWidth = listLayout.childControlHeight = true;
+        listLayout.childForceExpandWidth = listLayout.childForceExpandHeight = false;
 
         RectTransform main = Inset(panel, SideWidth + 2f * Padding, Padding, HeaderHeight + Padding, FooterHeight + Padding);
         pageTitle = SettingControls.Text(main, string.Empty, 22f, TextAlignmentOptions.TopLeft,

@@ -119,14 +119,14 @@ internal sealed partial class TeammateStatusView : MonoBehaviour
 
         // Anchoring to the name's top edge keeps the bar that gap above it whatever its size.
         var anchor = NameAnchor(character);
-        var worldPoint = anchor != null
+        var screenPoint = anchor != null
             ? camera.WorldToScreenPoint(anchor.position)
             : camera.WorldToScreenPoint(character.Center + Vector3.up * HeadOffsetUnits);
         // Only the name-anchored point is lifted by the name height. The fallback point is already
         // offset above the character.
         if (anchor != null)
-            worldPoint.y += (nameTopPixels ?? EstimatedNameTop()) + GapPixels;
-        if (!HudRoot.TryScreenToLocal(root, worldPoint, out var localPoint))
+            screenPoint.y += (nameTopPixels ?? EstimatedNameTop()) + GapPixels;
+        if (!HudRoot.TryScreenToLocal(root, screenPoint, out var localPoint))
         {
             bar.SetVisible(false);
             return;
